@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.IO;
 using System.Net;
 
@@ -9,7 +10,7 @@ namespace LORLALIN.Updater
 {
     public static class Updater
     {
-        internal static string APIURL = "https://api.updateservice.example/UpdateService";
+        internal static string APIURL = ConfigurationManager.AppSettings.Get("UpdateServiceURL") ?? "https://api.updateservice.example/UpdateService";
 
         internal static Update _Update;
         internal static string _tempPath;
@@ -139,7 +140,7 @@ namespace LORLALIN.Updater
             { }
         }
 
-        private static string GetTargetPath(string relativePath)
+        internal static string GetTargetPath(string relativePath)
         {
             string basePath = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, _tempPath));
             string fullPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(basePath, relativePath));
