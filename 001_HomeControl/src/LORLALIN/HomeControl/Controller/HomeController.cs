@@ -6,8 +6,6 @@ using System.Threading;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LORLALIN.HomeControl.Helper;
-using LORLALIN.Tools.Logging;
 
 namespace LORLALIN.HomeControl.Controller
 {

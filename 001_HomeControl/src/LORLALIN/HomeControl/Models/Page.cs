@@ -7,7 +7,7 @@ namespace LORLALIN.HomeControl.Models
     /// On top of the background there are buttons that are connected to the <see cref="Unit"/>s. 
     /// The page counts the unit in a page that can not be switched off.
     /// </summary>
-    public class Page
+    public partial class Page
     {
         #region Constructors and Destructors
 
@@ -32,16 +32,6 @@ namespace LORLALIN.HomeControl.Models
         /// Gets or sets a value that counts the devices in the page
         /// </summary>
         public int CountDevices { get; set; }
-
-        /// <summary>
-        /// Gets or sets the unique ID
-        /// </summary>
-        public int? ID { get; set; }
-
-        /// <summary>
-        /// Gets or sets a value that sorts the ordering of the <see cref="Page"/>s
-        /// </summary>
-        public int Order { get; set; }
 
         /// <summary>
         /// Gets or sets a value that shows if the page is activ

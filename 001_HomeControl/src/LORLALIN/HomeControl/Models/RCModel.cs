@@ -26,7 +26,7 @@ namespace LORLALIN.HomeControl.Models
         public List<Page> Pages { get; set; }
     }
 
-    public class Unit
+    public partial class Unit
     {
 
         public string Name { get; set; }
@@ -40,7 +40,7 @@ namespace LORLALIN.HomeControl.Models
         public string PageName { get; set; }
     }
 
-    public class Page
+    public partial class Page
     {
         public int ID { get; set; }
         public string Name { get; set; }

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 
 namespace LORLALIN.HomeControl.Models
 {
-    public class Timer
+    public partial class Timer
     {
-        public int ID { get; set; }
-        public string Name { get; set; }
         public string On { get; set; }
         public string Off { get; set; }
         public bool Enabled { get; set; }

@@ -5,7 +5,7 @@ namespace LORLALIN.HomeControl.Models
     /// <summary>
     /// A timer contains a counter and an information about the current value. The timer contains also all necessary information for the task process loop.
     /// </summary>
-    public class Timer
+    public partial class Timer
     {
         #region Constructors and Destructors
 

@@ -5,7 +5,7 @@ namespace LORLALIN.HomeControl.Models
     /// <summary>
     /// A unit contains settings to command a device. The unit contains a schedule if the device must be controlled automatically.
     /// </summary>
-    public class Unit
+    public partial class Unit
     {
         #region Constructors and Destructors
 
@@ -67,21 +67,9 @@ namespace LORLALIN.HomeControl.Models
         public int UnitID { get; set; }
 
         /// <summary>
-        /// Gets or sets a value that simply states the id off the unit
-        /// </summary>
-        public int? ID { get; set; }
-
-        /// <summary>
         /// Gets or sets a value that gives the unit the order on a unit view list
         /// </summary>
         public int? Order { get; set; }
-
-        /// <summary>
-        /// Gets or sets a value that sceifies the state of the unit on start.
-        /// If the state is null the unit will load its startup value merge with the state.
-        /// In the case that the state is true and the startup value is false the unit will be switched on.
-        /// </summary>
-        public bool? State { get; set; }
 
         /// <summary>
         /// Gets or sets a value that states from which pin a pin request comes
@@ -148,11 +136,6 @@ namespace LORLALIN.HomeControl.Models
         /// Gets or sets a value that describes the class for the ui
         /// </summary>
         public string UIClass { get; set; }
-
-        /// <summary>
-        /// Gets or sets a value that simply states the name of the unit
-        /// </summary>
-        public string Name { get; set; }
 
         #endregion
     }
