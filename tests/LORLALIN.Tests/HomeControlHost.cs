@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
 using System.Threading;
 using System.Text.RegularExpressions;
@@ -25,16 +26,18 @@ namespace LORLALIN.Tests
         public readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
         private readonly List<string> output = new List<string>();
         private readonly StringBuilder gatewayOutput = new StringBuilder();
-        private Process program, socat;
+        private Process program;
         private FileStream gateway;
 
         public HomeControlHost()
         {
             string build = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
             string source = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../001_HomeControl/bin", build, "net48"));
-            Directory.CreateDirectory(Folder);
-            foreach (string file in Directory.GetFiles(source))
-                File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
+            foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Folder + file.Substring(source.Length)));
+                File.Copy(file, Folder + file.Substring(source.Length));
+            }
 
             using (MySqlConnection con = new MySqlConnection(Server))
             {
@@ -69,7 +72,7 @@ namespace LORLALIN.Tests
             config.Save(configFile);
 
             string gatewayEnd = Path.Combine(Folder, "gateway");
-            socat = Process.Start(new ProcessStartInfo("socat", $"pty,link={Folder}/tty,raw,echo=0 pty,link={gatewayEnd},raw,echo=0") { UseShellExecute = false });
+            Process.Start(new ProcessStartInfo("socat", $"pty,link={Folder}/tty,raw,echo=0 pty,link={gatewayEnd},raw,echo=0") { UseShellExecute = false });
             WaitFor(() => File.Exists(gatewayEnd), "the gateway pty");
             gateway = new FileStream(gatewayEnd, FileMode.Open, FileAccess.ReadWrite);
             new Thread(() =>
@@ -84,7 +87,7 @@ namespace LORLALIN.Tests
                 catch (Exception) { }
             }) { IsBackground = true }.Start();
 
-            program = new Process { StartInfo = new ProcessStartInfo("mono", "LORLALIN.HomeControl.exe " + arguments) { WorkingDirectory = Folder, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
+            program = new Process { StartInfo = new ProcessStartInfo("mono", Path.Combine(Folder, "LORLALIN.HomeControl.exe") + " " + arguments) { WorkingDirectory = Folder, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
             program.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Add(e.Data); };
             program.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Add(e.Data); };
             program.Start();
@@ -99,7 +102,25 @@ namespace LORLALIN.Tests
             return this;
         }
 
-        public bool Exited(int milliseconds) => program.WaitForExit(milliseconds);
+        /// <summary>
+        /// Under Mono the program ends only when its blocked serial read returns, as it does with
+        /// the real gateway's next line: blank lines, which the program skips, stand for those.
+        /// Not HasExited: under Mono it also waits for the end of the output, which a child of the
+        /// program (the update helper) keeps open.
+        /// </summary>
+        public void WaitForExit()
+        {
+            WaitFor(() =>
+            {
+                try
+                {
+                    gateway.Write(new byte[] { 13, 10 }, 0, 2);
+                    gateway.Flush();
+                }
+                catch (IOException) { }
+                return !Directory.Exists("/proc/" + program.Id);
+            }, "the end of the program");
+        }
 
         /// <summary>
         /// Writes one gateway line and waits until the program has read it.
@@ -114,6 +135,31 @@ namespace LORLALIN.Tests
             Thread.Sleep(300);
         }
 
+        /// <summary>
+        /// GET, or POST of the JSON when it is given; the status and the body.
+        /// </summary>
+        public (int Status, string Body) Http(string path, string json = null)
+        {
+            HttpWebRequest request = WebRequest.CreateHttp($"http://127.0.0.1:{Port}{path}");
+            if (json != null)
+            {
+                request.Method = "POST";
+                request.ContentType = "application/json";
+                byte[] data = Encoding.UTF8.GetBytes(json);
+                using (Stream stream = request.GetRequestStream())
+                    stream.Write(data, 0, data.Length);
+            }
+            try
+            {
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                    return ((int)response.StatusCode, new StreamReader(response.GetResponseStream()).ReadToEnd());
+            }
+            catch (WebException e) when (e.Response is HttpWebResponse response)
+            {
+                return ((int)response.StatusCode, new StreamReader(response.GetResponseStream()).ReadToEnd());
+            }
+        }
+
         public static void WaitFor(Func<bool> condition, string what, int seconds = 20)
         {
             for (DateTime end = DateTime.Now.AddSeconds(seconds); !condition(); Thread.Sleep(100))
@@ -123,9 +169,8 @@ namespace LORLALIN.Tests
 
         public void Dispose()
         {
-            foreach (Process process in new[] { program, socat })
-                if (process != null && !process.HasExited)
-                    process.Kill();
+            // Also ends what the program started (the update helper and the restarted program).
+            Process.Start("pkill", "-f " + Folder).WaitForExit();
             using (MySqlConnection con = new MySqlConnection(Server))
                 con.Execute($"DROP DATABASE `{Database}`");
         }

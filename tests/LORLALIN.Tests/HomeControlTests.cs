@@ -42,7 +42,7 @@ namespace LORLALIN.Tests
             using (HomeControlHost host = new HomeControlHost())
             {
                 host.Settings["SQLServerIP"] = "127.0.0.2";
-                Assert.True(host.Start().Exited(30000));
+                host.Start().WaitForExit();
 
                 Assert.Contains("Error: MySQL-Datenbank - ", host.Output);
                 Assert.Contains("Error: MySQL-Datenbank - ", host.LogFile);
@@ -55,7 +55,7 @@ namespace LORLALIN.Tests
         {
             using (HomeControlHost host = new HomeControlHost())
             {
-                Assert.True(host.Start("--help").Exited(30000));
+                host.Start("--help").WaitForExit();
 
                 Assert.Contains("[Hilfe]", host.Output);
                 Assert.DoesNotContain("gestartet", host.Output);
