@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Dapper;
 using System.Data.SQLite;
-using LORLALIN.Tools.Mailing;
+using static LORLALIN.Tools.Mailing;
 using LORLALIN.FileMover.Properties;
 using LORLALIN.Tools;
 using LORLALIN.Updater;
@@ -16,8 +17,8 @@ public class Globe
         Globe.Profiles = new List<Profile>();
     }
     public static string ConnetionsString => $"Data Source={Globe.Database}; Password=<database-password>; Persist Security Info=False;";
-    public static string Database => $"{Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)}\\LORLALIN\\FileMover.db";
-    public static string DefaultLogpath => $"{Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)}\\LORLALIN\\FileMover_LogFile.txt";
+    public static string Database => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "LORLALIN", "FileMover.db");
+    public static string DefaultLogpath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "LORLALIN", "FileMover_LogFile.txt");
     public static List<Profile> Profiles { get; set; }
     public static void LoadProfiles(bool reset = false)
     {

@@ -12,6 +12,7 @@ namespace LORLALIN.Tests
     /// <summary>
     /// Against the update service stand-in (stubs/run-in-env starts it), whose HomeControl release is 1.1.0.0.
     /// </summary>
+    [Collection("GUI")]
     public class UpdaterTests
     {
         static string NewFolder()

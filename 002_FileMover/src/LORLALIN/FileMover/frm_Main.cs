@@ -162,8 +162,8 @@ namespace LORLALIN.FileMover
                         continue;
                     }
                     // With a FolderPrefix of "Season " and season "03", the file goes to
-                    // "<DestinationFolder>\Season 03".
-                    destination += $"\\{p.FolderPrefix}{seasson}";
+                    // "<DestinationFolder>/Season 03".
+                    destination = Path.Combine(destination, $"{p.FolderPrefix}{seasson}");
                 }
 
                 // Test mode only logs the planned target; no folder is created and nothing is
@@ -180,7 +180,7 @@ namespace LORLALIN.FileMover
 
                     try
                     {
-                        var destfile = $"{destination}\\{filename}";
+                        var destfile = Path.Combine(destination, filename);
 
                         // File.Move throws if the target exists, so an existing file of the same
                         // name is replaced.
@@ -304,9 +304,21 @@ namespace LORLALIN.FileMover
         private void btn_OpenLog_Click(object sender, EventArgs e)
         {
             if (File.Exists(Properties.Settings.Default.LogPath))
-                Process.Start(Properties.Settings.Default.LogPath);
+                OpenWithShell(Properties.Settings.Default.LogPath);
             else
-                Process.Start(Globe.DefaultLogpath);
+                OpenWithShell(Globe.DefaultLogpath);
+        }
+
+        /// <summary>
+        /// Opens a file or web page with the desktop's program for it. Mono's shell execute does not
+        /// hand either to the desktop's opener, so on Linux xdg-open is started.
+        /// </summary>
+        static void OpenWithShell(string target)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                Process.Start("xdg-open", $"\"{target}\"");
+            else
+                Process.Start(target);
         }
         
         private void SendMail(LogLevel lvl, string text)
@@ -517,7 +529,7 @@ namespace LORLALIN.FileMover
             if (MessageBox.Show(news, projectname + " Update check", MessageBoxButtons.YesNo,
                     MessageBoxIcon.Information) == DialogResult.Yes)
             {
-                Process.Start("https://downloads.example/filemover/");
+                OpenWithShell("https://downloads.example/filemover/");
             }
         }
 

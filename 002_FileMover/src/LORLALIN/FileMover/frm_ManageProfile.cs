@@ -269,7 +269,7 @@ namespace LORLALIN.FileMover
 
                         this.LoadProfiles();
                         this.btn_Edit.Text = "Edit";
-                        this.btn_AddNewProfile.Text = "Add new profile";
+                        this.btn_AddNewProfile.Text = "New";
                         this.SetInputs(false);
                     }
                     break;
