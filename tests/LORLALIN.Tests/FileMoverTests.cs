@@ -14,13 +14,6 @@ namespace LORLALIN.Tests
     [Collection("GUI")]
     public class FileMoverTests
     {
-        static string NewFolder()
-        {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(path);
-            return path;
-        }
-
         static string[] ProfileNames()
         {
             using (SQLiteConnection con = new SQLiteConnection(Globe.ConnetionsString))
@@ -123,7 +116,7 @@ namespace LORLALIN.Tests
         [Fact]
         public void RunNow_MovesMatchingFilesIntoTheirSeasonFolderAndOnlyLogsInTestMode()
         {
-            string search = NewFolder(), dest = NewFolder();
+            string search = HomeControlHost.NewFolder(), dest = HomeControlHost.NewFolder();
             Directory.CreateDirectory(Path.Combine(search, "sub"));
             foreach (string file in new[] { "Show.S03E05.mkv", "sub/Show.S01E02.mkv", "Other.S01E01.mkv", "Show.Special.mkv", "Show.S01E03.txt" })
                 File.WriteAllText(Path.Combine(search, file), file);
@@ -153,7 +146,7 @@ namespace LORLALIN.Tests
         [Fact]
         public void AutomaticRun_MovesTheFilesOfDueProfilesOnTheTimer()
         {
-            string search = NewFolder(), dest = NewFolder();
+            string search = HomeControlHost.NewFolder(), dest = HomeControlHost.NewFolder();
             using (FileMoverWindow window = Start(new { SearchFolder = search, DestinationFolder = dest, TriggerTimer = 0, SendMailOnAktion = 0 }))
             {
                 window.Do(() => window.Get<CheckBox>("cb_AutomaticRun").Checked = true);
@@ -195,7 +188,7 @@ namespace LORLALIN.Tests
         [Fact]
         public void RunNow_MailsTheMoveWhenMailIsOn()
         {
-            string search = NewFolder(), dest = NewFolder(), to = Guid.NewGuid().ToString("N") + "@localhost";
+            string search = HomeControlHost.NewFolder(), dest = HomeControlHost.NewFolder(), to = Guid.NewGuid().ToString("N") + "@localhost";
             File.WriteAllText(Path.Combine(search, "Show.S05E01.mkv"), "");
             using (FileMoverWindow window = Start(new { SearchFolder = search, DestinationFolder = dest, TriggerTimer = 30, SendMailOnAktion = 1 }))
             {
@@ -259,14 +252,7 @@ namespace LORLALIN.Tests
         [Fact]
         public void UpdateOnly_DownloadsTheReleaseStartsTheHelperAndEnds()
         {
-            string build = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
-            string source = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../002_FileMover/bin", build, "net48"));
-            string folder = NewFolder(), home = NewFolder();
-            foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(folder + file.Substring(source.Length)));
-                File.Copy(file, folder + file.Substring(source.Length));
-            }
+            string folder = HomeControlHost.CopyBuild("002_FileMover"), home = HomeControlHost.NewFolder();
 
             ProcessStartInfo start = new ProcessStartInfo("mono", Path.Combine(folder, "LORLALIN.FileMover.exe") + " /UpdateOnly") { UseShellExecute = false };
             start.EnvironmentVariables["HOME"] = home;

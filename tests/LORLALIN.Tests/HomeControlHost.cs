@@ -20,7 +20,7 @@ namespace LORLALIN.Tests
     public sealed class HomeControlHost : IDisposable
     {
         public const string Server = "Server=127.0.0.1;Uid=homecontrol;Pwd=homecontrol;";
-        public readonly string Folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        public readonly string Folder = CopyBuild("001_HomeControl");
         public readonly string Database = "homecontrol_" + Guid.NewGuid().ToString("N").Substring(0, 12);
         public readonly int Port = new Random().Next(20000, 30000);
         public readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
@@ -31,14 +31,6 @@ namespace LORLALIN.Tests
 
         public HomeControlHost()
         {
-            string build = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
-            string source = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../001_HomeControl/bin", build, "net48"));
-            foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(Folder + file.Substring(source.Length)));
-                File.Copy(file, Folder + file.Substring(source.Length));
-            }
-
             using (MySqlConnection con = new MySqlConnection(Server))
             {
                 con.Execute($"CREATE DATABASE `{Database}`");
@@ -51,6 +43,29 @@ namespace LORLALIN.Tests
             Settings["LogFilePath"] = Folder + "/";
             Settings["EmailTo"] = Database + "@localhost";
             Settings["DoWorkCheckInterval"] = "200";
+        }
+
+        public static string NewFolder()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        /// <summary>
+        /// A copy of a program's build output (same configuration as the tests) in a new folder.
+        /// </summary>
+        public static string CopyBuild(string project)
+        {
+            string build = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
+            string source = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../..", project, "bin", build, "net48"));
+            string folder = NewFolder();
+            foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(folder + file.Substring(source.Length)));
+                File.Copy(file, folder + file.Substring(source.Length));
+            }
+            return folder;
         }
 
         public MySqlConnection Connection => new MySqlConnection(Server + "Database=" + Database);

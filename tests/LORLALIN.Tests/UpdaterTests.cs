@@ -15,13 +15,6 @@ namespace LORLALIN.Tests
     [Collection("GUI")]
     public class UpdaterTests
     {
-        static string NewFolder()
-        {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(path);
-            return path;
-        }
-
         static void AssertRelease(string folder)
         {
             Assert.Equal("HomeControl 1.1.0.0 release data\n", File.ReadAllText(Path.Combine(folder, "Data", "Release.txt")));
@@ -42,7 +35,7 @@ namespace LORLALIN.Tests
         [Fact]
         public void GetUpdateShell_DownloadsTheReleaseIntoTheFolder()
         {
-            string temp = NewFolder();
+            string temp = HomeControlHost.NewFolder();
             Updater.Updater.GetUpdateShell("HomeControl", "1.0.0.0", temp);
             AssertRelease(temp);
         }
@@ -50,7 +43,7 @@ namespace LORLALIN.Tests
         [Fact]
         public void GetUpdateShell_WritesNoFileOutsideTheFolder()
         {
-            string root = NewFolder(), temp = Path.Combine(root, "UpdateTemp");
+            string root = HomeControlHost.NewFolder(), temp = Path.Combine(root, "UpdateTemp");
             int port = new Random().Next(20000, 30000);
             string url = $"http://127.0.0.1:{port}/";
             FieldInfo apiUrl = typeof(Updater.Updater).GetField("APIURL", BindingFlags.NonPublic | BindingFlags.Static);
@@ -91,7 +84,7 @@ namespace LORLALIN.Tests
         [Fact]
         public void GetUpdateForms_DialogsDownloadTheReleaseAndClose()
         {
-            string english = NewFolder(), deutsch = NewFolder();
+            string english = HomeControlHost.NewFolder(), deutsch = HomeControlHost.NewFolder();
             Thread gui = new Thread(() =>
             {
                 Updater.Updater.GetUpdateFormsEnglish("HomeControl", "1.0.0.0", english);
