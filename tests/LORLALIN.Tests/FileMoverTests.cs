@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Dapper;
 using LORLALIN.Tools;
@@ -54,6 +55,29 @@ namespace LORLALIN.Tests
             {
                 Assert.DoesNotContain("No database found", window.Log);
                 Assert.Equal(new[] { "Saved" }, Globe.Profiles.Select(x => x.Name));
+            }
+        }
+
+        /// <summary>
+        /// Laid out as designed, with the forms' font at its size (stubs/fonts.conf): every control
+        /// inside its parent, the main window's buttons under the menu.
+        /// </summary>
+        [Fact]
+        public void Layout_KeepsEveryControlInsideItsFormAndTheButtonsUnderTheMenu()
+        {
+            Func<Control, string[]> outside = null;
+            outside = parent => parent.Controls.Cast<Control>().Where(x => x.Right > parent.ClientSize.Width || x.Bottom > parent.ClientSize.Height).Select(x => x.Name)
+                .Concat(parent.Controls.Cast<Control>().SelectMany(outside)).ToArray();
+            using (FileMoverWindow window = Start())
+            {
+                Assert.Empty(window.Do(() => outside(window.Main)));
+                Assert.True(window.Do(() => window.Get<Button>("btn_RunNow").Top >= window.Get<MenuStrip>("menuStrip1").Bottom));
+
+                window.Begin(() => window.Get<ToolStripMenuItem>("ManageProfileToolStripMenuItem").PerformClick());
+                Form dialog = window.WaitForForm("frm_ManageProfile");
+                Assert.Empty(window.Do(() => outside(dialog)));
+                window.Do(() => dialog.Close());
+                HomeControlHost.WaitFor(() => dialog.IsDisposed, "the closed dialog");
             }
         }
 
@@ -230,22 +254,60 @@ namespace LORLALIN.Tests
             }
         }
 
-        [Fact]
-        public void Tray_ClosingMinimizesAndExitEnds()
+        static string Run(string program, string arguments)
         {
-            using (FileMoverWindow window = Start())
+            Process run = Process.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true });
+            string output = run.StandardOutput.ReadToEnd();
+            run.WaitForExit();
+            return output;
+        }
+
+        /// <summary>
+        /// As a user does it, with the mouse on the display: the close button goes to the icon in the
+        /// tray (the stand-in at the top right of the screen), its menu's "Show" brings the window
+        /// back, "Exit" ends the program.
+        /// </summary>
+        [Fact]
+        public void Tray_ClosingHidesTheWindowShowBringsItBackAndExitEnds()
+        {
+            string folder = HomeControlHost.CopyBuild("002_FileMover"), home = HomeControlHost.NewFolder();
+            const string Search = "search --onlyvisible --name ^LORLALIN.FileMover$";
+            // Under Mono a window of the in-process tests can stay drawn; it is not the program's.
+            string[] others = Run("xdotool", Search).Split('\n');
+            Func<string> window = () => Run("xdotool", Search).Split('\n').Except(others).FirstOrDefault() ?? "";
+            int right = int.Parse(Run("xdotool", "getdisplaygeometry").Split(' ')[0]);
+            // The icon's menu opens under the pointer, moved left to fit the screen: "Show", then "Exit".
+            string menu = $"mousemove {right - 12} 12 click 3 sleep 2 mousemove {right - 80} ";
+            // The close button is at the right of the title bar, above the window's client area.
+            Action close = () =>
             {
-                // Mono makes the window anew when ShowInTaskbar changes, and may lose its minimized
-                // state then; leaving the taskbar with the balloon shows the way to the tray.
-                window.Do(() => window.Main.Close());
-                HomeControlHost.WaitFor(() => window.Do(() => !window.Main.ShowInTaskbar && window.Get<NotifyIcon>("notifyIcon").BalloonTipText == "I minimize to tray now!"), "the window in the tray");
-                Assert.False(window.Ended);
+                string info = Run("xwininfo", "-id " + window());
+                Func<string, int> value = name => int.Parse(Regex.Match(info, name + @":\s+(-?\d+)").Groups[1].Value);
+                Run("xdotool", $"mousemove {value("Absolute upper-left X") + value("Width") - 11} {value("Absolute upper-left Y") - 11} click 1");
+                HomeControlHost.WaitFor(() => window() == "", "the window in the tray");
+            };
 
-                window.Do(() => window.Get<ToolStripMenuItem>("showToolStripMenuItem").PerformClick());
-                Assert.Equal(FormWindowState.Normal, window.Do(() => window.Main.WindowState));
+            ProcessStartInfo start = new ProcessStartInfo("mono", Path.Combine(folder, "LORLALIN.FileMover.exe")) { UseShellExecute = false };
+            start.EnvironmentVariables["HOME"] = home;
+            Process program = Process.Start(start);
+            try
+            {
+                HomeControlHost.WaitFor(() => window() != "", "the window", 60);
+                close();
+                Assert.False(program.HasExited);
 
-                window.Do(() => window.Get<ToolStripMenuItem>("exitToolStripMenuItem").PerformClick());
-                HomeControlHost.WaitFor(() => window.Ended, "the end of the window");
+                Run("xdotool", menu + "24 click 1");
+                HomeControlHost.WaitFor(() => window() != "", "the window shown again");
+
+                close();
+                Run("xdotool", menu + "46 click 1");
+                HomeControlHost.WaitFor(() => program.HasExited, "the end of the program");
+                Assert.Equal(0, program.ExitCode);
+            }
+            finally
+            {
+                if (!program.HasExited)
+                    program.Kill();
             }
         }
 

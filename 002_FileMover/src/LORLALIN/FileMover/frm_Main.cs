@@ -431,6 +431,10 @@ namespace LORLALIN.FileMover
 
         private void cm_Show_Click(object sender, EventArgs e)
         {
+            // Under Mono the window in the tray can read as Normal (its taskbar setting made it anew);
+            // it only comes back when made anew in the taskbar.
+            if (WindowState == FormWindowState.Normal)
+                ShowInTaskbar = true;
             WindowState = FormWindowState.Normal;
             Focus();
         }
@@ -438,6 +442,7 @@ namespace LORLALIN.FileMover
         private void cm_Exit_Click(object sender, EventArgs e)
         {
             _reallyClose = true;
+            notifyIcon.Visible = false;
             Close();
         }
 
