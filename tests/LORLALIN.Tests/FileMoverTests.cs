@@ -263,6 +263,16 @@ namespace LORLALIN.Tests
         }
 
         /// <summary>
+        /// FileMover as its own process, from the copy of its build in folder, with a home of its own.
+        /// </summary>
+        static Process StartProgram(string folder, string arguments = "")
+        {
+            ProcessStartInfo start = new ProcessStartInfo("mono", Path.Combine(folder, "LORLALIN.FileMover.exe") + arguments) { UseShellExecute = false };
+            start.EnvironmentVariables["HOME"] = HomeControlHost.NewFolder();
+            return Process.Start(start);
+        }
+
+        /// <summary>
         /// As a user does it, with the mouse on the display: the close button goes to the icon in the
         /// tray (the stand-in at the top right of the screen), its menu's "Show" brings the window
         /// back, "Exit" ends the program.
@@ -270,7 +280,6 @@ namespace LORLALIN.Tests
         [Fact]
         public void Tray_ClosingHidesTheWindowShowBringsItBackAndExitEnds()
         {
-            string folder = HomeControlHost.CopyBuild("002_FileMover"), home = HomeControlHost.NewFolder();
             const string Search = "search --onlyvisible --name ^LORLALIN.FileMover$";
             // Under Mono a window of the in-process tests can stay drawn; it is not the program's.
             string[] others = Run("xdotool", Search).Split('\n');
@@ -287,9 +296,7 @@ namespace LORLALIN.Tests
                 HomeControlHost.WaitFor(() => window() == "", "the window in the tray");
             };
 
-            ProcessStartInfo start = new ProcessStartInfo("mono", Path.Combine(folder, "LORLALIN.FileMover.exe")) { UseShellExecute = false };
-            start.EnvironmentVariables["HOME"] = home;
-            Process program = Process.Start(start);
+            Process program = StartProgram(HomeControlHost.CopyBuild("002_FileMover"));
             try
             {
                 HomeControlHost.WaitFor(() => window() != "", "the window", 60);
@@ -314,13 +321,10 @@ namespace LORLALIN.Tests
         [Fact]
         public void UpdateOnly_DownloadsTheReleaseStartsTheHelperAndEnds()
         {
-            string folder = HomeControlHost.CopyBuild("002_FileMover"), home = HomeControlHost.NewFolder();
-
-            ProcessStartInfo start = new ProcessStartInfo("mono", Path.Combine(folder, "LORLALIN.FileMover.exe") + " /UpdateOnly") { UseShellExecute = false };
-            start.EnvironmentVariables["HOME"] = home;
+            string folder = HomeControlHost.CopyBuild("002_FileMover");
             try
             {
-                Process program = Process.Start(start);
+                Process program = StartProgram(folder, " /UpdateOnly");
                 HomeControlHost.WaitFor(() => !Directory.Exists("/proc/" + program.Id), "the end of the program", 60);
                 Assert.Equal(0, program.ExitCode);
                 HomeControlHost.WaitFor(() => File.Exists(Path.Combine(folder, "Data", "Release.txt")), "the release in the program folder");
