@@ -14,13 +14,13 @@ using MySql.Data.MySqlClient;
 namespace LORLALIN.Tests
 {
     /// <summary>
-    /// The built LORLALIN.HomeControl.exe in a folder of its own, with a new database, its own
-    /// gateway pty pair and web port, inside stubs/run-in-env.
+    /// The built LORLALIN.HomeControl.exe in a folder of its own (with a space in its name), with a
+    /// new database, its own gateway pty pair and web port, inside stubs/run-in-env.
     /// </summary>
     public sealed class HomeControlHost : IDisposable
     {
         public const string Server = "Server=127.0.0.1;Uid=homecontrol;Pwd=homecontrol;";
-        public readonly string Folder = CopyBuild("001_HomeControl");
+        public readonly string Folder = CopyBuild("001_HomeControl", "Home Control");
         public readonly string Database = "homecontrol_" + Guid.NewGuid().ToString("N").Substring(0, 12);
         public readonly int Port = new Random().Next(20000, 30000);
         public readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
@@ -53,13 +53,14 @@ namespace LORLALIN.Tests
         }
 
         /// <summary>
-        /// A copy of a program's build output (same configuration as the tests) in a new folder.
+        /// A copy of a program's build output (same configuration as the tests) in a new folder,
+        /// or in a folder of the given name in it.
         /// </summary>
-        public static string CopyBuild(string project)
+        public static string CopyBuild(string project, string name = "")
         {
             string build = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name;
             string source = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../..", project, "bin", build, "net48"));
-            string folder = NewFolder();
+            string folder = Path.Combine(NewFolder(), name);
             foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(folder + file.Substring(source.Length)));
@@ -87,7 +88,7 @@ namespace LORLALIN.Tests
             config.Save(configFile);
 
             string gatewayEnd = Path.Combine(Folder, "gateway");
-            Process.Start(new ProcessStartInfo("socat", $"pty,link={Folder}/tty,raw,echo=0 pty,link={gatewayEnd},raw,echo=0") { UseShellExecute = false });
+            Process.Start(new ProcessStartInfo("socat", $"\"pty,link={Folder}/tty,raw,echo=0\" \"pty,link={gatewayEnd},raw,echo=0\"") { UseShellExecute = false });
             WaitFor(() => File.Exists(gatewayEnd), "the gateway pty");
             gateway = new FileStream(gatewayEnd, FileMode.Open, FileAccess.ReadWrite);
             new Thread(() =>
@@ -102,7 +103,7 @@ namespace LORLALIN.Tests
                 catch (Exception) { }
             }) { IsBackground = true }.Start();
 
-            program = new Process { StartInfo = new ProcessStartInfo("mono", Path.Combine(Folder, "LORLALIN.HomeControl.exe") + " " + arguments) { WorkingDirectory = Folder, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
+            program = new Process { StartInfo = new ProcessStartInfo("mono", $"\"{Path.Combine(Folder, "LORLALIN.HomeControl.exe")}\" {arguments}") { WorkingDirectory = Folder, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
             program.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Add(e.Data); };
             program.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Add(e.Data); };
             program.Start();
@@ -185,7 +186,7 @@ namespace LORLALIN.Tests
         public void Dispose()
         {
             // Also ends what the program started (the update helper and the restarted program).
-            Process.Start("pkill", "-f " + Folder).WaitForExit();
+            Process.Start("pkill", $"-f \"{Folder}\"").WaitForExit();
             using (MySqlConnection con = new MySqlConnection(Server))
                 con.Execute($"DROP DATABASE `{Database}`");
         }

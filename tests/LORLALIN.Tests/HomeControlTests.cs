@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Dapper;
 using LORLALIN.HomeControl.Data;
 using MySql.Data.MySqlClient;
@@ -71,8 +72,8 @@ namespace LORLALIN.Tests
                 host.Start().WaitForLoop();
                 using (MySqlConnection con = host.Connection)
                 {
-                    con.Execute("INSERT INTO unit (name, c1, c2) VALUES ('Lamp', '10100', '2')");
-                    Func<int> state = () => con.Query<int>("SELECT state FROM unit").Single();
+                    con.Execute("INSERT INTO unit (name, c1, c2) VALUES ('Lamp', '10100', '2'), ('Fan', '10101', '2')");
+                    Func<int> state = () => con.Query<int>("SELECT state FROM unit WHERE id = 1").Single();
 
                     host.Send("$RC,0F0FFF0FFF0F");
                     Assert.Equal(1, state());
@@ -84,6 +85,14 @@ namespace LORLALIN.Tests
                     host.Send("$RC,0F0FFF0FFF00");
                     Assert.Contains("ltiges Steuersignal", host.Output);
                     Assert.Equal(0, state());
+
+                    // Truncated lines are dropped and the service goes on; a house code ending in a
+                    // 1 bit does not shift the unit.
+                    host.Send("$RC");
+                    host.Send("$RC,0F0F");
+                    host.Send("$RC,0F0F0F0FFF0F");
+                    Assert.Equal(3, host.Output.Split('\n').Count(x => x.Contains("ltiges Steuersignal")));
+                    Assert.Equal(1, con.Query<int>("SELECT state FROM unit WHERE id = 2").Single());
                 }
             }
         }
@@ -96,10 +105,14 @@ namespace LORLALIN.Tests
                 host.Start().WaitForLoop();
                 host.Send("$VW,WS|B|1013|T|2150|H|55|L|300|D|1020");
                 host.Send("$VW,WS|B|1013|T|5100|H|55|L|300|D|1020");
+                host.Send("$VW,WS|B|1013|T|21,5|H|55|L|300|D|1020");
+                host.Send("$VW,WS|B|1013|T|2150");
+                host.Send("$VW,WS|B|1013|T|2150|H|55|L|300|D|1020");
 
                 using (MySqlConnection con = host.Connection)
                 {
-                    var row = con.Query("SELECT BARO, TEMP, HUM, HELL, TAUP FROM weather_station").Single();
+                    var row = con.Query("SELECT BARO, TEMP, HUM, HELL, TAUP FROM weather_station").First();
+                    Assert.Equal(2, con.Query<int>("SELECT COUNT(*) FROM weather_station").Single());
                     Assert.Equal(new object[] { 1013, 21.5m, 55, 300, 10.2m }, new object[] { row.BARO, row.TEMP, row.HUM, row.HELL, row.TAUP });
                 }
             }
@@ -153,6 +166,14 @@ namespace LORLALIN.Tests
                     HomeControlHost.WaitFor(() => host.GatewayOutput.Contains("@RC,10100,2,0\r"), "the off command");
                     HomeControlHost.WaitFor(() => con.Query<int>("SELECT state FROM unit WHERE id = 1").Single() == 0, "the unit off");
                     Assert.DoesNotContain("@RC,10100,4", host.GatewayOutput);
+
+                    // A tick that fails (days that are no numbers) does not stop the later ones, and
+                    // a timer without a weekday does not fail.
+                    con.Execute("INSERT INTO timer (name, `on`, off, days) VALUES ('Broken', '00:00', '23:59', 'x')");
+                    Thread.Sleep(1000);
+                    con.Execute("UPDATE timer SET days = '' WHERE name = 'Broken'");
+                    con.Execute("INSERT INTO switching_states_queue (DATE, FUNCTION, HOUSECODE, DOSE, SWITCH) VALUES (NOW(), 'RC', '10100', 4, 1)");
+                    HomeControlHost.WaitFor(() => host.GatewayOutput.Contains("@RC,10100,4,1\r"), "the queued command after a failed tick");
                 }
             }
         }

@@ -282,21 +282,26 @@ namespace LORLALIN.HomeControl
         {
             SQLWatchDogTimer.Enabled = false;
 
-            using (MySqlConnection con = new MySqlConnection(Globe.ConnectionString))
+            try
             {
-                //Check Time Switch
-                CheckTimeSwitch(con);
+                using (MySqlConnection con = new MySqlConnection(Globe.ConnectionString))
+                {
+                    //Check Time Switch
+                    CheckTimeSwitch(con);
 
-                //Check Counter Switch
-                CheckCounterSwitch(con);
+                    //Check Counter Switch
+                    CheckCounterSwitch(con);
 
-                //Check ToDo List
-                CheckToDoList(con);
+                    //Check ToDo List
+                    CheckToDoList(con);
+                }
             }
-
-            // Re-armed only after all three steps finish, so a slow tick delays the next one
-            // instead of overlapping it.
-            SQLWatchDogTimer.Enabled = true;
+            finally
+            {
+                // Re-armed only after all three steps finish, also when one of them throws, so a
+                // slow tick delays the next one instead of overlapping it.
+                SQLWatchDogTimer.Enabled = true;
+            }
         }
 
         private static void CheckDatabaseOBJ(IDatabaseOBJ Obj)
@@ -403,8 +408,8 @@ namespace LORLALIN.HomeControl
                 foreach (var item in Inc)
                 {
                     // Days holds DayOfWeek numbers, 0 = Sunday to 6 = Saturday; for example,
-                    // "1,2,3,4,5" means weekdays.
-                    List<int> days = item.Days.Split(',').Select(y => int.Parse(y)).ToList();
+                    // "1,2,3,4,5" means weekdays. An empty field (no weekday) never switches on.
+                    List<int> days = item.Days.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(y => int.Parse(y)).ToList();
 
                     TimeSpan timeNow = DateTime.Now.TimeOfDay;
 
@@ -521,13 +526,13 @@ namespace LORLALIN.HomeControl
         /// <summary>
         /// The payload is the text after the first comma and must have at least 12 characters;
         /// characters 10–11 are 0F (on) or F0 (off). Decoding maps 0→1 and then F→0. For example,
-        /// 0F0FFF0FFF0F gives house code 10100 from characters 0–4, unit 2 from the index of the
-        /// first 1 in characters 4–9 (001000), and state 1.
+        /// 0F0FFF0FFF0F gives house code 10100 from characters 0–4, unit 2 from one plus the index
+        /// of the first 1 in characters 5–9 (01000), and state 1.
         /// </summary>
         private static void SetRcCommandState(string incoming)
         {
-            string Payload = incoming.Split(',')[1];
-            if (Payload.Substring(10, 2).EndsWith("0F") || Payload.Substring(10, 2).EndsWith("F0"))
+            string Payload = incoming.Split(',').ElementAtOrDefault(1) ?? string.Empty;
+            if (Payload.Length >= 12 && (Payload.Substring(10, 2).EndsWith("0F") || Payload.Substring(10, 2).EndsWith("F0")))
             {
                 // A payload equal to lastInc is dropped as a repeat. Otherwise it becomes the new
                 // lastInc.
@@ -536,8 +541,8 @@ namespace LORLALIN.HomeControl
                     lastInc = Payload;
                     using (MySqlConnection con = new MySqlConnection(Globe.ConnectionString))
                     {
-                        con.Execute("UPDATE unit SET state = @State WHERE c1 = @HousCode AND c2 = @Unit", new { State = Payload.Substring(10, 2) == "0F" ? 1 : 0, HousCode = Payload.Substring(0, 5).Replace("0", "1").Replace("F", "0"), Unit = Payload.Substring(4, 6).Replace("0", "1").Replace("F", "0").IndexOf("1") });
-                        Message.Write(new DebugMessage($"State für {Payload.Substring(0, 5).Replace("0", "1").Replace("F", "0")},{Payload.Substring(4, 6).Replace("0", "1").Replace("F", "0").IndexOf("1")} auf {(Payload.Substring(10, 2) == "0F" ? 1 : 0)} in der Datenbank geupdatet."));
+                        con.Execute("UPDATE unit SET state = @State WHERE c1 = @HousCode AND c2 = @Unit", new { State = Payload.Substring(10, 2) == "0F" ? 1 : 0, HousCode = Payload.Substring(0, 5).Replace("0", "1").Replace("F", "0"), Unit = Payload.Substring(5, 5).Replace("0", "1").Replace("F", "0").IndexOf("1") + 1 });
+                        Message.Write(new DebugMessage($"State für {Payload.Substring(0, 5).Replace("0", "1").Replace("F", "0")},{Payload.Substring(5, 5).Replace("0", "1").Replace("F", "0").IndexOf("1") + 1} auf {(Payload.Substring(10, 2) == "0F" ? 1 : 0)} in der Datenbank geupdatet."));
                     }
 
                 }
@@ -560,9 +565,11 @@ namespace LORLALIN.HomeControl
         private static void SetWeatherData(string incoming)
         {
             string[] Payload = incoming.Split('|');
+            int temp;
             // Integer division sets the accepted raw range at -4099 to 5099. For example, 5100/100
-            // = 51 is rejected, and -4100/100 = -41 is rejected.
-            if (int.Parse(Payload[4]) / 100 > 50 || int.Parse(Payload[4]) / 100 < -40)
+            // = 51 is rejected, and -4100/100 = -41 is rejected, as are a line with fewer than 11
+            // fields and a temperature that is not a number.
+            if (Payload.Length < 11 || !int.TryParse(Payload[4], out temp) || temp / 100 > 50 || temp / 100 < -40)
             {
                 Message.Write(new InfoMessage("Wetterdaten werden verworfen, ungültige Temperaturmessung!"));
             }

@@ -229,8 +229,9 @@ namespace LORLALIN.HomeControl.Data
                                                 WHERE
                                                     id = @PageID", new { PageID }).FirstOrDefault();
                 // Attaches the full image list so the edit form can offer every file in
-                // Images/page.
-                Page.PageImages = GetPageImages();
+                // Images/page. Without a row (a deleted page) the result is null, as in GetEditUnit.
+                if (Page != null)
+                    Page.PageImages = GetPageImages();
 
                 return Page;
             }

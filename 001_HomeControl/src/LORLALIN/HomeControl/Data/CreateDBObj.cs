@@ -97,7 +97,7 @@ namespace LORLALIN.HomeControl.Data
                               `ID` int(10) unsigned NOT NULL AUTO_INCREMENT COMMENT 'Counter',
                               `DATE` datetime DEFAULT NULL COMMENT 'Datum',
                               `FUNCTION` varchar(5) DEFAULT NULL COMMENT 'Funktion',
-                              `HOUSECODE` varchar(5) DEFAULT NULL COMMENT 'Hauskode',
+                              `HOUSECODE` varchar(10) DEFAULT NULL COMMENT 'Hauskode',
                               `DOSE` int(1) DEFAULT NULL COMMENT 'Dose',
                               `SWITCH` int(1) DEFAULT NULL COMMENT 'Schaltzustand',
                               `DONE` tinyint(1) DEFAULT '0' COMMENT 'Abgearbeitet',

@@ -272,12 +272,12 @@ namespace LORLALIN.HomeControl.Data
             Globe.NancyHost.Stop();
             Updater.Updater.GetUpdateShell("HomeControl", Globe.LocalVersion.ToString(), "UpdateTemp");
 
-            // On Linux and macOS the helper is run through mono. "-s" names the executable, and
-            // debug mode adds "-sa --debug".
+            // On Linux and macOS the helper is run through mono, its path quoted for folders with
+            // spaces. "-s" names the executable, and debug mode adds "-sa --debug".
             if (Globe.IsLinux)
             {
                 System.Diagnostics.Process.Start("mono", 
-                                                 string.Format("{0} -s LORLALIN.HomeControl.exe {1}", 
+                                                 string.Format("\"{0}\" -s LORLALIN.HomeControl.exe {1}", 
                                                                System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpdateTemp", "LORLALIN.FileHelper.exe"),
                                                                Globe.DebugMode ? "-sa --debug" : ""));
             }

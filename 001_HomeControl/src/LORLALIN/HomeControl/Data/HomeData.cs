@@ -25,14 +25,14 @@ namespace LORLALIN.HomeControl.Data
 	public static class HomeData
 	{
 		/// <summary>
-		/// stores values of connected sockets for outdated request protection
+		/// stores values of connected sockets for outdated request protection, keyed by unit id; concurrent, as web requests and socket callbacks use it at once
 		/// </summary>
-		private static Dictionary<int, string> SocketCallbackHash = new Dictionary<int, string>();
+		private static ConcurrentDictionary<int, string> SocketCallbackHash = new ConcurrentDictionary<int, string>();
 
 		/// <summary>
 		/// stores timestamps of connected sockets for outdated request protection
 		/// </summary>
-		private static Dictionary<int, DateTime> SocketCallbackTimestamp = new Dictionary<int, DateTime>();
+		private static ConcurrentDictionary<int, DateTime> SocketCallbackTimestamp = new ConcurrentDictionary<int, DateTime>();
 
 		/// <summary>
 		/// storeage for devices connected via sockets
@@ -69,7 +69,7 @@ namespace LORLALIN.HomeControl.Data
 
 			using (MySqlConnection con = new MySqlConnection(ConfigurationManager.ConnectionStrings["RemoteControl"].ConnectionString))
 			{
-				string sqlCommand = "SELECT Units.*, Unit_Veri.Path FROM `Units` INNER JOIN Unit_Veri ON Units.UnitID = Unit_Veri.UnitID WHERE Unit_Veri.Path like CONCAT('%', @PageID, '%');";
+				string sqlCommand = "SELECT Units.*, Unit_Veri.Path FROM `Units` INNER JOIN Unit_Veri ON Units.UnitID = Unit_Veri.UnitID WHERE FIND_IN_SET(@PageID, Unit_Veri.Path);";
 				list = con.Query<Unit>(sqlCommand, new { PageID }).ToList();
 			}
 
@@ -98,7 +98,7 @@ namespace LORLALIN.HomeControl.Data
 				}
 
 				// Calculate the shutter times
-				unit.ShutterChange = (DateTime.Now - ssetting.MoveStart.Value).TotalMilliseconds <
+				unit.ShutterChange = ssetting.MoveStart != null && (DateTime.Now - ssetting.MoveStart.Value).TotalMilliseconds <
 				(ssetting.MoveTime.Value * 1000);
 
 				// Map the ports in a list
@@ -183,7 +183,7 @@ namespace LORLALIN.HomeControl.Data
 				{
 					using (MySqlConnection con = new MySqlConnection(ConfigurationManager.ConnectionStrings["PiLog"].ConnectionString))
 					{
-						string sqlCommand = $"SELECT unix_timestamp(date_format(concat(CURRENT_DATE,' ', MOD(5 * ROUND(MINUTE(SERVER_TIME)/5),60), ':', '00'), '%Y-%m-%d %H:%i')) AS `label`, CURRENT_DATE AS 'time', 1 AS 'CHECK', {chart.Value} AS 'Chart' FROM `{chart.SourceTable}` WHERE CURRENT_DATE = SERVER_TIME GROUP BY TIME GROUP BY MINUTE(SERVER_TIME) DIV 5 ORDER BY `label` ASC";
+						string sqlCommand = $"SELECT unix_timestamp(date_format(concat(CURRENT_DATE,' ', MOD(5 * ROUND(MINUTE(SERVER_TIME)/5),60), ':', '00'), '%Y-%m-%d %H:%i')) AS `label`, CURRENT_DATE AS 'time', 1 AS 'CHECK', {chart.Value} AS 'Chart' FROM `{chart.SourceTable}` WHERE CURRENT_DATE = SERVER_TIME GROUP BY MINUTE(SERVER_TIME) DIV 5 ORDER BY `label` ASC";
 						chart.Values = con.Query(sqlCommand).ToDictionary(row => row.label, row => row.Chart);
 					}
 				}
@@ -191,7 +191,7 @@ namespace LORLALIN.HomeControl.Data
 				{
 					using (MySqlConnection con = new MySqlConnection(ConfigurationManager.ConnectionStrings["PiLog"].ConnectionString))
 					{
-						string sqlCommand = $"SELECT {(chart.Avg == "TIME" ? "unix_timestamp(date_format(SERVER_TIME, \"%Y-%m-%d %H:%i: %s\")) as 'label'" : "DATE(SERVER_TIME) AS 'label'")}, COUNT(`ID`) AS 'CHECK', AVG({chart.Value}) AS 'Chart' FROM `{chart.SourceTable}` GROUP BY {(chart.Avg == "TIME" ? "label" : "DATE(`SERVER_TIME`)")} ORDER BY 'label' ASC;";
+						string sqlCommand = $"SELECT {(chart.Avg == "TIME" ? "unix_timestamp(date_format(SERVER_TIME, \"%Y-%m-%d %H:%i: %s\")) as 'label'" : "DATE(SERVER_TIME) AS 'label'")}, COUNT(`ID`) AS 'CHECK', AVG({chart.Value}) AS 'Chart' FROM `{chart.SourceTable}` GROUP BY {(chart.Avg == "TIME" ? "label" : "DATE(`SERVER_TIME`)")} ORDER BY `label` ASC;";
 						chart.Values = con.Query(sqlCommand).ToDictionary(row => row.label, row => row.Chart);
 					}
 				}
@@ -212,7 +212,7 @@ namespace LORLALIN.HomeControl.Data
 
 			bool setState = unit.SetState == "true"; // set the desired state as bool
 
-			bool isShutterUnit = false;
+			bool isShutterUnit = unit.ShutterMode == true;
 			bool isTrendSettingUnit = false;
 			bool isSetHeightUnit = false;
 
@@ -240,7 +240,7 @@ namespace LORLALIN.HomeControl.Data
 			}
 
 			// trend heavy implementation
-			if (unit.TrendSupport == false)
+			if (unit.TrendSupport == true)
 			{
 				using (MySqlConnection con = new MySqlConnection(ConfigurationManager.ConnectionStrings["RemoteControl"].ConnectionString))
 				{
@@ -290,7 +290,7 @@ namespace LORLALIN.HomeControl.Data
 			{
 				// Checks if special unit setting is set, otherwise its a command unit
 				int host;
-				if (unit.ShutterMode == false && unit.TrendSupport == false && Int32.TryParse(typeID, out host))
+				if (unit.ShutterMode == false && Int32.TryParse(typeID, out host))
 				{
 					// Find the socket value
 					string actionValue = unit.ActionMode == "one" ? "2" : "1";
@@ -304,7 +304,7 @@ namespace LORLALIN.HomeControl.Data
 						Day = null,
 						Time = null,
 						Cmd = randCode,
-						Param = SocketCallbackHash.Count.ToString(),
+						Param = unit.UnitID.ToString(),
 						Data = setValue
 					};
 
@@ -312,7 +312,7 @@ namespace LORLALIN.HomeControl.Data
 					TCPPackegSerializer.Serialize(tw, package);
 					string queryString2 = tw.ToString();
 
-					SocketCallbackTimestamp.Add(package.Int_Param, DateTime.Now);
+					SocketCallbackTimestamp[package.Int_Param] = DateTime.Now;
 
 					if (unit.Internet == false && isTrendSettingUnit)
 					{
@@ -363,31 +363,31 @@ namespace LORLALIN.HomeControl.Data
 						}
 						else // just count intopolation of the height to cross different movings
 						{
-							ssetting.LastHeight = ssetting.LastHeight + (((shutterDir == false) ? rest : ~(int)rest));
+							ssetting.LastHeight = ssetting.LastHeight + (((shutterDir == false) ? rest : -rest));
 						}
 					}
 
 					ssetting.MoveStart = unit.ShortClick ? null : DateTime.Now;
 					ssetting.Height = unit.Height ?? 0;
 					ssetting.ShortClick = unit.ShortClick;
-				}
 
-				// Setting timestamps
-				using (MySqlConnection con = new MySqlConnection(ConfigurationManager.ConnectionStrings["RemoteControl"].ConnectionString))
-				{
-					string sqlCommand = $"UPDATE Shutter SET MoveStart = {(ssetting.MoveStart == null ? "NULL" : "CURRENT_TIMESTAMP")}, LastHeight = @LastHeight, Height = @Height, ShortClick = @ShortClick WHERE Shutter.UnitID = @UnitID;";
-                    con.Execute(sqlCommand, new { ssetting.LastHeight, ssetting.Height, ssetting.ShortClick, unit.UnitID });
-				}
+					// Setting timestamps
+					using (MySqlConnection con = new MySqlConnection(ConfigurationManager.ConnectionStrings["RemoteControl"].ConnectionString))
+					{
+						string sqlCommand = $"UPDATE Shutter SET MoveStart = {(ssetting.MoveStart == null ? "NULL" : "CURRENT_TIMESTAMP")}, LastHeight = @LastHeight, Height = @Height, ShortClick = @ShortClick WHERE Shutter.UnitID = @UnitID;";
+	                    con.Execute(sqlCommand, new { ssetting.LastHeight, ssetting.Height, ssetting.ShortClick, unit.UnitID });
+					}
 
-				if (setState == true)
-				{
-					shutterPort0 = ports.Up;
-					shutterPort1 = ports.Down;
-				}
-				else
-				{
-					shutterPort0 = ports.Down;
-					shutterPort1 = ports.Up;
+					if (setState == true)
+					{
+						shutterPort0 = ports.Up;
+						shutterPort1 = ports.Down;
+					}
+					else
+					{
+						shutterPort0 = ports.Down;
+						shutterPort1 = ports.Up;
+					}
 				}
 			}
 
@@ -518,13 +518,11 @@ namespace LORLALIN.HomeControl.Data
 				{
 					for (int i = SocketCallbackHash.Count; i < Convert.ToInt32(receivedPackeg.Param); i++)
 					{
-						SocketCallbackHash.Add(i, String.Empty);
+						SocketCallbackHash.TryAdd(i, String.Empty);
 					}
 				}
-				else
-				{
-					SocketCallbackHash.Add(Convert.ToInt32(receivedPackeg.Param), receivedPackeg.Data);
-				}
+
+				SocketCallbackHash[Convert.ToInt32(receivedPackeg.Param)] = receivedPackeg.Data;
 
 				DateTime value;
 				Random random = new Random();
@@ -536,9 +534,9 @@ namespace LORLALIN.HomeControl.Data
 						if ((DateTime.Now - value).TotalMilliseconds > (500 + (5 * random.Next(0, 999))))
 						{
 							SocketCallbackHash[Convert.ToInt32(receivedPackeg.Param)] = String.Empty;
-							SocketCallbackHash.Remove(Convert.ToInt32(receivedPackeg.Param));
-							SocketCallbackTimestamp.Remove(Convert.ToInt32(receivedPackeg.Param));
-							break;
+							SocketCallbackHash.TryRemove(Convert.ToInt32(receivedPackeg.Param), out _);
+							SocketCallbackTimestamp.TryRemove(Convert.ToInt32(receivedPackeg.Param), out _);
+							return;
 						}
 					}
 				}
@@ -559,8 +557,8 @@ namespace LORLALIN.HomeControl.Data
 
 				// Erase the hash value and remove the hash keypair
 				SocketCallbackHash[Convert.ToInt32(receivedPackeg.Param)] = String.Empty;
-				SocketCallbackHash.Remove(Convert.ToInt32(receivedPackeg.Param));
-				SocketCallbackTimestamp.Remove(Convert.ToInt32(receivedPackeg.Param));
+				SocketCallbackHash.TryRemove(Convert.ToInt32(receivedPackeg.Param), out _);
+				SocketCallbackTimestamp.TryRemove(Convert.ToInt32(receivedPackeg.Param), out _);
 			});
 
 			return returnValue;

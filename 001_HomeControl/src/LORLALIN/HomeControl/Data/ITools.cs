@@ -95,10 +95,17 @@ namespace LORLALIN.HomeControl.Data
                 {
                     myCmd.Connection = con;
                     con.Open();
-                    // The interval is in milliseconds. The import closes con when it finishes.
+                    // The interval is in milliseconds. The import closes con when it finishes, also
+                    // when it fails.
                     mb.ImportInfo.IntervalForProgressReport = 200;
-                    mb.ImportFromFile(sourceFile);
-                    con.Close();
+                    try
+                    {
+                        mb.ImportFromFile(sourceFile);
+                    }
+                    finally
+                    {
+                        con.Close();
+                    }
                 }
             }
         }

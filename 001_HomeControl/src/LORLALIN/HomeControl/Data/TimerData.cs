@@ -15,10 +15,11 @@ namespace LORLALIN.HomeControl.Data
         {
             using (MySqlConnection dbConnection = new MySqlConnection(Globe.ConnectionString))
             {
+                dbConnection.Open();
                 dbConnection.Execute("INSERT INTO `timer` (`name`, `on`, `off`, `days`) values (@name, @on, @off, @days)", new { name = data.Name, on = data.On, off = data.Off, days = data.Days });
 
-                // The new timer's id is read as the highest id in the table.
-                int tid = dbConnection.Query<int>("SELECT MAX(id) FROM `timer`").FirstOrDefault();
+                // The new timer's id is the one this open connection just inserted.
+                int tid = dbConnection.Query<int>("SELECT LAST_INSERT_ID()").FirstOrDefault();
                 // SelectedUnits must not be null. An empty list stores a timer with no units.
                 foreach (int uid in data.SelectedUnits)
                 {
@@ -44,6 +45,9 @@ namespace LORLALIN.HomeControl.Data
             using (MySqlConnection dbConnection = new MySqlConnection(Globe.ConnectionString))
             {
                 var timer = dbConnection.Query<EditTimer>(@"SELECT * FROM `timer` WHERE `id` = @timerID", new { timerID }).FirstOrDefault();
+                // A deleted timer gives null, as GetEditUnit does for a unit.
+                if (timer == null)
+                    return null;
                 // Query<int> reads the first column, so the alias does not affect the result.
                 timer.SelectedUnits = dbConnection.Query<int>(@"SELECT uid AS `ID` FROM `timer_unit` WHERE tid = @timerID", new { timerID }).ToList();
                 timer.Units = ConfigData.GetAllUnits();
