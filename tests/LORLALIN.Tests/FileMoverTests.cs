@@ -98,7 +98,11 @@ namespace LORLALIN.Tests
                     field("tb_RegEx").Text = "Show(";
                     field("tb_SearchFolder").Text = "/in";
                     field("tb_DestFolder").Text = "/out";
+                    field("tb_TriggerTimer").Text = "";
                 });
+                window.Begin(() => save.PerformClick());
+                Assert.Contains("Interval not valid!", window.Answer(DialogResult.OK));
+                window.Do(() => field("tb_TriggerTimer").Text = "30");
                 window.Begin(() => save.PerformClick());
                 Assert.Contains("RegEx not valid!", window.Answer(DialogResult.OK));
                 Assert.Empty(ProfileNames());
@@ -164,6 +168,13 @@ namespace LORLALIN.Tests
                 window.Do(() => window.Get<Button>("btn_RunNow").PerformClick());
                 Assert.Equal(20, window.Log.Split('\n').Length);
                 Assert.True(File.ReadAllLines(Globe.DefaultLogpath).Length > 20);
+
+                // A profile whose search folder is missing is reported; the next one still runs.
+                File.WriteAllText(Path.Combine(search, "Show.S06E01.mkv"), "");
+                Globe.Profiles.Insert(0, new Profile { Name = "Gone", SearchFolder = Path.Combine(search, "gone"), FileFilter = "*.*", RegEx = "Show" });
+                window.Begin(() => window.Get<Button>("btn_RunNow").PerformClick());
+                Assert.Contains("gone", window.Answer(DialogResult.OK));
+                HomeControlHost.WaitFor(() => window.Log.Contains("[Test mode] \"Show.S06E01.mkv\""), "the next profile");
             }
         }
 

@@ -117,14 +117,13 @@ namespace LORLALIN.FileMover
 
         private void CheckForFilesToMove(Profile p)
         {
-            // The listing runs outside the try, so a missing search folder throws out of this
-            // method.
-            var searchResult = Directory.GetFiles(p.SearchFolder, p.FileFilter, SearchOption.AllDirectories).ToList();
             // The list is shared by all profiles and is refilled for each one before CopyFiles
             // reads it.
             filesToMove.Clear();
             try
             {
+                // A missing search folder is reported like a bad pattern, and nothing is moved.
+                var searchResult = Directory.GetFiles(p.SearchFolder, p.FileFilter, SearchOption.AllDirectories).ToList();
                 // Only the RegEx search system fills the list; for any other system no files are
                 // moved. The pattern is tested against the full path, not just the file name.
                 if (p.SearchSystem == SearchSystem.RegEx)

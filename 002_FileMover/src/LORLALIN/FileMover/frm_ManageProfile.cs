@@ -53,14 +53,14 @@ namespace LORLALIN.FileMover
         }
 
         /// <summary>
-        /// Inputs are locked before the list is bound, because binding the list selects the first
-        /// profile and fills the fields from it.
+        /// Inputs are locked and the search modules bound before the list is bound, because
+        /// binding the list selects the first profile and fills the fields from it.
         /// </summary>
         private void frm_AddProfile_Load(object sender, EventArgs e)
         {
             SetInputs(false);
-            LoadProfiles();
             this.cB_SearchSystem.DataSource = Enum.GetValues(typeof(SearchSystem));
+            LoadProfiles();
         }
 
         /// <summary>
@@ -219,8 +219,13 @@ namespace LORLALIN.FileMover
                     SetInputs(true);
                     break;
                 default:
-                    // On an invalid pattern nothing is saved and the form stays in edit mode.
-                    if (Strings.IsValidRegex(tb_RegEx.Text))
+                    // On an invalid interval or pattern nothing is saved and the form stays in edit
+                    // mode.
+                    if (!int.TryParse(tb_TriggerTimer.Text, out _))
+                    {
+                        MessageBox.Show("Interval not valid!", "Interval error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    }
+                    else if (Strings.IsValidRegex(tb_RegEx.Text))
                     {
                         SaveProfile();
 
