@@ -9,8 +9,8 @@ namespace LORLALIN.Updater
     /// <summary>
     /// The download dialog of GetUpdateForms*: downloads every file of Updater._Update into the
     /// temp folder (a file whose path leaves it is skipped, as in GetUpdateShell), shows which file
-    /// of how many and its progress, and closes when all are done. The languages differ only in
-    /// their texts.
+    /// of how many and its progress, and closes when all are done, or shows the error of a file that
+    /// fails and closes without the files after it. The languages differ only in their texts.
     /// </summary>
     public class DownloadUpdate : Form
     {
@@ -39,7 +39,7 @@ namespace LORLALIN.Updater
             }
 
             Downloader.DownloadProgressChanged += (s, e) => pb_File.Value = e.ProgressPercentage;
-            Downloader.DownloadFileCompleted += (s, e) => DownloadNextFileFromQueue();
+            Downloader.DownloadFileCompleted += (s, e) => DownloadFileCompleted(e.Error);
             Shown += (s, e) => DownloadNextFileFromQueue();
         }
 
@@ -61,8 +61,26 @@ namespace LORLALIN.Updater
                 DownloadNextFileFromQueue();
                 return;
             }
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            Downloader.DownloadFileAsync(new Uri(item.URL), path);
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                Downloader.DownloadFileAsync(new Uri(item.URL), path);
+            }
+            catch (Exception ex)
+            {
+                DownloadFileCompleted(ex);
+            }
+        }
+
+        private void DownloadFileCompleted(Exception error)
+        {
+            if (error == null)
+            {
+                DownloadNextFileFromQueue();
+                return;
+            }
+            MessageBox.Show(error.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            Close();
         }
     }
 

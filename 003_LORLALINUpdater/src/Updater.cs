@@ -136,8 +136,12 @@ namespace LORLALIN.Updater
                     inUse = false;
                 }
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                // A file that cannot be started (a malformed URL, a folder that cannot be made)
+                // fails like a failed download.
+                Downloader_DownloadFileCompleted(null, new AsyncCompletedEventArgs(ex, false, null));
+            }
         }
 
         internal static string GetTargetPath(string relativePath)
@@ -151,6 +155,15 @@ namespace LORLALIN.Updater
 
         private static void Downloader_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            // A failed file ends the download with its error; the files after it are not fetched.
+            if (e?.Error != null)
+            {
+                Console.WriteLine();
+                Console.WriteLine(e.Error.Message);
+                Query.Clear();
+                inUse = false;
+                return;
+            }
             if (Query.Count > 0)
             {
                 Console.WriteLine();
