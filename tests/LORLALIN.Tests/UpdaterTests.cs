@@ -112,8 +112,8 @@ namespace LORLALIN.Tests
         }
 
         /// <summary>
-        /// All dialogs on one thread: under Mono the download events reach only the first thread
-        /// that ran a dialog.
+        /// All dialogs on one thread: under Mono a dialog on a second UI thread did not get its
+        /// download events.
         /// </summary>
         [Fact]
         public void GetUpdateForms_DialogsDownloadTheReleaseAndCloseAndStopAtAFailingFile()
