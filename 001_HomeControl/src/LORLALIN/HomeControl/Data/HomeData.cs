@@ -240,7 +240,7 @@ namespace LORLALIN.HomeControl.Data
 			}
 
 			// trend heavy implementation
-			if (unit.TrendSupport == true)
+			if (isTrendSettingUnit)
 			{
 				using (MySqlConnection con = new MySqlConnection(ConfigurationManager.ConnectionStrings["RemoteControl"].ConnectionString))
 				{
