@@ -307,7 +307,7 @@ namespace LORLALIN.Tests
                 HomeControlHost.WaitFor(() => window() == "", "the window in the tray");
             };
 
-            Process program = StartProgram(HomeControlHost.CopyBuild("002_FileMover"));
+            Process program = StartProgram(HomeControlHost.CopyBuild("LORLALIN.FileMover"));
             try
             {
                 HomeControlHost.WaitFor(() => window() != "", "the window", 60);
@@ -332,7 +332,7 @@ namespace LORLALIN.Tests
         [Fact]
         public void UpdateOnly_DownloadsTheReleaseStartsTheHelperAndEnds()
         {
-            string folder = HomeControlHost.CopyBuild("002_FileMover");
+            string folder = HomeControlHost.CopyBuild("LORLALIN.FileMover");
             try
             {
                 Process program = StartProgram(folder, " /UpdateOnly");

@@ -20,7 +20,7 @@ namespace LORLALIN.Tests
     public sealed class HomeControlHost : IDisposable
     {
         public const string Server = "Server=127.0.0.1;Uid=homecontrol;Pwd=homecontrol;";
-        public readonly string Folder = CopyBuild("001_HomeControl", "Home Control");
+        public readonly string Folder = CopyBuild("LORLALIN.HomeControl", "Home Control");
         public readonly string Database = "homecontrol_" + Guid.NewGuid().ToString("N").Substring(0, 12);
         public readonly int Port = new Random().Next(20000, 30000);
         public readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
