@@ -14,7 +14,7 @@ namespace LORLALIN.Updater
     /// </summary>
     public class DownloadUpdate : Form
     {
-        private readonly Queue<Updater.File> Query = new Queue<Updater.File>();
+        private readonly Queue<Updater.File> DownloadQueue = new Queue<Updater.File>();
         private readonly WebClient Downloader = new WebClient();
         private readonly Label lb_File = new Label { Dock = DockStyle.Top, Height = 30 };
         private readonly ProgressBar pb_File = new ProgressBar { Dock = DockStyle.Top };
@@ -35,7 +35,7 @@ namespace LORLALIN.Updater
             {
                 if (Updater.isLinux)
                     file.Path = file.Path.Replace("\\", "/");
-                Query.Enqueue(file);
+                DownloadQueue.Enqueue(file);
             }
 
             Downloader.DownloadProgressChanged += (s, e) => pb_File.Value = e.ProgressPercentage;
@@ -45,14 +45,14 @@ namespace LORLALIN.Updater
 
         private void DownloadNextFileFromQueue()
         {
-            if (Query.Count == 0)
+            if (DownloadQueue.Count == 0)
             {
                 Close();
                 return;
             }
 
-            Updater.File item = Query.Dequeue();
-            lb_File.Text = string.Format(FileText, Updater._Update.Files.Count - Query.Count, Updater._Update.Files.Count);
+            Updater.File item = DownloadQueue.Dequeue();
+            lb_File.Text = string.Format(FileText, Updater._Update.Files.Count - DownloadQueue.Count, Updater._Update.Files.Count);
             pb_File.Value = 0;
 
             string path = Updater.GetTargetPath(item.Path);

@@ -14,7 +14,7 @@ namespace LORLALIN.Updater
 
         internal static Update _Update;
         internal static string _tempPath;
-        internal static Queue<File> Query = new Queue<File>();
+        internal static Queue<File> DownloadQueue = new Queue<File>();
         internal static bool inUse = false;
         internal static bool isLinux = false;
 
@@ -40,7 +40,7 @@ namespace LORLALIN.Updater
                         file.Path = file.Path.Replace("\\", "/");
                     }
 
-                    Query.Enqueue(file);
+                    DownloadQueue.Enqueue(file);
                 }
 
                 Console.Write(string.Format("Datei 1 von {0} wird heruntergeladen", _Update.Files.Count));
@@ -94,12 +94,12 @@ namespace LORLALIN.Updater
             {
                 if (wc.Proxy != null)
                     wc.Proxy.Credentials = CredentialCache.DefaultNetworkCredentials;
-                CheckUpdateModel _Update = JsonConvert.DeserializeObject<CheckUpdateModel>(wc.DownloadString(APIURL + "/GetReleaseNotes/" + programm + "/" + version));
+                CheckUpdateModel serverUpdate = JsonConvert.DeserializeObject<CheckUpdateModel>(wc.DownloadString(APIURL + "/GetReleaseNotes/" + programm + "/" + version));
 
-                up.UpdateAvailable = Version.Parse(version) < Version.Parse(_Update.Version);
-                up.ReleaseNotes = _Update.ReleaseNotes;
-                up.Version = _Update.Version;
-                up.Size = _Update.Size;
+                up.UpdateAvailable = Version.Parse(version) < Version.Parse(serverUpdate.Version);
+                up.ReleaseNotes = serverUpdate.ReleaseNotes;
+                up.Version = serverUpdate.Version;
+                up.Size = serverUpdate.Size;
             }
             return up;
         }
@@ -107,24 +107,24 @@ namespace LORLALIN.Updater
         {
             try
             {
-                if (Query.Count > 0)
+                if (DownloadQueue.Count > 0)
                 {
                     using (WebClient Downloader = new WebClient())
                     {
                         Downloader.DownloadProgressChanged += WebClient_DownloadProgressChanged;
                         Downloader.DownloadFileCompleted += Downloader_DownloadFileCompleted;
 
-                        File item = Query.Dequeue();
-                        var Path = GetTargetPath(item.Path);
-                        if (Path == null)
+                        File item = DownloadQueue.Dequeue();
+                        var targetPath = GetTargetPath(item.Path);
+                        if (targetPath == null)
                         {
                             Downloader_DownloadFileCompleted(Downloader, null);
                             return;
                         }
-                        if (!Directory.Exists(System.IO.Path.GetDirectoryName(Path)))
-                            Directory.CreateDirectory(System.IO.Path.GetDirectoryName(Path));
+                        if (!Directory.Exists(Path.GetDirectoryName(targetPath)))
+                            Directory.CreateDirectory(Path.GetDirectoryName(targetPath));
 
-                        Downloader.DownloadFileAsync(new Uri(item.URL), Path);
+                        Downloader.DownloadFileAsync(new Uri(item.URL), targetPath);
                     }
                 }
                 else
@@ -160,14 +160,14 @@ namespace LORLALIN.Updater
             {
                 Console.WriteLine();
                 Console.WriteLine(e.Error.Message);
-                Query.Clear();
+                DownloadQueue.Clear();
                 inUse = false;
                 return;
             }
-            if (Query.Count > 0)
+            if (DownloadQueue.Count > 0)
             {
                 Console.WriteLine();
-                Console.Write(string.Format("Datei {0} von {1} wird heruntergeladen", _Update.Files.Count - Query.Count + 1, _Update.Files.Count));
+                Console.Write(string.Format("Datei {0} von {1} wird heruntergeladen", _Update.Files.Count - DownloadQueue.Count + 1, _Update.Files.Count));
             }
             DownloadNextFileFromQueue();
         }
@@ -181,8 +181,8 @@ namespace LORLALIN.Updater
         {
             get
             {
-                int p = (int)Environment.OSVersion.Platform;
-                return (p == 4) || (p == 6) || (p == 128);
+                PlatformID p = Environment.OSVersion.Platform;
+                return (p == PlatformID.Unix) || (p == PlatformID.MacOSX) || ((int)p == 128);
             }
         }
         public class File

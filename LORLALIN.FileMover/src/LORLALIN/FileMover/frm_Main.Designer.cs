@@ -58,7 +58,7 @@ namespace LORLALIN.FileMover
             // 
             // t_MainTimer
             // 
-            this.t_MainTimer.Tick += new System.EventHandler(this.t_Searche_Tick);
+            this.t_MainTimer.Tick += new System.EventHandler(this.t_MainTimer_Tick);
             // 
             // btn_OpenLog
             // 

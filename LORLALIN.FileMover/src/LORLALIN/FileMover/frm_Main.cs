@@ -90,7 +90,7 @@ namespace LORLALIN.FileMover
             lb_Version.Text = "Version: " + Application.ProductVersion;
         }
 
-        private void t_Searche_Tick(object sender, EventArgs e)
+        private void t_MainTimer_Tick(object sender, EventArgs e)
         {
             // This limits the automatic update check to the first tick on a later calendar day.
             if (Globe.LastUpdateCheck < DateTime.Now.Date)

@@ -56,7 +56,7 @@ namespace LORLALIN.FileMover
         /// Inputs are locked and the search modules bound before the list is bound, because
         /// binding the list selects the first profile and fills the fields from it.
         /// </summary>
-        private void frm_AddProfile_Load(object sender, EventArgs e)
+        private void frm_ManageProfile_Load(object sender, EventArgs e)
         {
             SetInputs(false);
             this.cB_SearchSystem.DataSource = Enum.GetValues(typeof(SearchSystem));
@@ -656,7 +656,7 @@ namespace LORLALIN.FileMover
             this.SizeGripStyle = System.Windows.Forms.SizeGripStyle.Hide;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Manage profiles";
-            this.Load += new System.EventHandler(this.frm_AddProfile_Load);
+            this.Load += new System.EventHandler(this.frm_ManageProfile_Load);
             this.ResumeLayout(false);
             this.PerformLayout();
         }

@@ -205,9 +205,9 @@ namespace LORLALIN.HomeControl
                             using (MySqlConnection con = new MySqlConnection(Globe.ConnectionString))
                             {
                                 Sensor sensor = ITools.SerialToSensor(Input);
-                                SetRommSensorDate(con, sensor);
+                                SetRoomSensorData(con, sensor);
 
-                                // This check also runs when SetRommSensorDate discarded the
+                                // This check also runs when SetRoomSensorData discarded the
                                 // reading for a foreign house code. The threshold is inclusive:
                                 // 3.4 V counts as low, 3.41 V does not.
                                 if (sensor.BattVolt <= 3.4)
@@ -594,7 +594,7 @@ namespace LORLALIN.HomeControl
             }
         }
 
-        private static void SetRommSensorDate(MySqlConnection con, Sensor _sensor)
+        private static void SetRoomSensorData(MySqlConnection con, Sensor _sensor)
         {
             // A reading is stored only when its HouseCode equals the RoomSensorHouseCode setting.
             if (ConfigurationManager.AppSettings.Get("RoomSensorHouseCode") == _sensor.HouseCode)

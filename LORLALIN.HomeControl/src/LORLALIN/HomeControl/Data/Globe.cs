@@ -33,15 +33,14 @@ namespace LORLALIN.HomeControl.Data
         }
 
         /// <summary>
-        /// 4 and 6 are PlatformID.Unix and PlatformID.MacOSX, so this is also true on macOS. 128 is
-        /// the Unix value reported by older Mono runtimes.
+        /// Also true on macOS. 128 is the Unix value reported by older Mono runtimes.
         /// </summary>
         public static Boolean IsLinux
         {
             get
             {
-                int p = (int)Environment.OSVersion.Platform;
-                return (p == 4) || (p == 6) || (p == 128);
+                PlatformID p = Environment.OSVersion.Platform;
+                return (p == PlatformID.Unix) || (p == PlatformID.MacOSX) || ((int)p == 128);
             }
         }
 
