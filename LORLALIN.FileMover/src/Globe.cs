@@ -22,12 +22,12 @@ public class Globe
     public static List<Profile> Profiles { get; set; }
     public static void LoadProfiles(bool reset = false)
     {
-        List<Profile> list = new List<Profile>();
+        List<Profile> list;
         using (SQLiteConnection sqLiteConnection = new SQLiteConnection(ConnetionsString))
         {
             // Dapper maps columns to Profile properties by name; columns without a matching
             // property are ignored.
-            list = sqLiteConnection.Query<Profile>("Select * from Profiles").ToList<Profile>();
+            list = sqLiteConnection.Query<Profile>("Select * from Profiles").ToList();
         }
         if (reset)
         {

@@ -119,7 +119,7 @@ namespace LORLALIN.FileMover
         {
             using (var c = new SQLiteConnection(Globe.ConnetionsString))
             {
-                int i = c.Execute(
+                c.Execute(
                     @"REPLACE INTO PROFILES (
                                                       Id,
                                                       NAME,
@@ -173,7 +173,7 @@ namespace LORLALIN.FileMover
         {
             using (var c = new SQLiteConnection(Globe.ConnetionsString))
             {
-                int i = c.Execute(
+                c.Execute(
                     @"Delete from Profiles WHERE id = @id",
                     new
                     {

@@ -177,7 +177,7 @@ namespace LORLALIN.HomeControl.Data
                 {
                     // Only units with enabled = 1 are returned, ordered by their sort in
                     // page_unit.
-                    var units = dbConnection.Query<Unit>(
+                    page.Units = dbConnection.Query<Unit>(
                                                 @"SELECT
                                                     n.`name`  AS `Name`,
                                                     n.`id`    AS `ID`,
@@ -188,8 +188,6 @@ namespace LORLALIN.HomeControl.Data
                                                     u.`pid` = @pid AND
                                                     n.`enabled` = 1
                                                 ORDER BY `u`.`sort`", new { pid = page.ID }).ToList();
-
-                    page.Units = units;
                 }
                 return pages;
             }

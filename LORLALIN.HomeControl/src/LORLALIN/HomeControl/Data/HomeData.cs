@@ -128,7 +128,7 @@ namespace LORLALIN.HomeControl.Data
                 // id, which is the last inserted row, not the latest Date. Aggregates without
                 // GROUP BY always yield one row. With no readings today that row holds only NULLs,
                 // rather than the result being empty.
-                Sensors cSensors = Connection.Query<Sensors>(
+                return Connection.Query<Sensors>(
                                         @"SELECT
                                             MAX(`r`.`Temp`) AS `MAXTemp`,
                                             MIN(`r`.`Temp`) AS `MINTemp`,
@@ -176,7 +176,6 @@ namespace LORLALIN.HomeControl.Data
                                                 AND (DATE_FORMAT(`r`.`Date`,'%j/%Y') = DATE_FORMAT(NOW(),'%j/%Y')))
                                         ORDER BY `r`.`Date` DESC",
                                         new { pid = pageID }).FirstOrDefault();
-                return cSensors;
             }
         }
 

@@ -143,7 +143,7 @@ namespace LORLALIN.HomeControl.Data
         {
             // This returns null when no page uses the sensor. If several pages use it, it returns
             // the name of whichever row comes first.
-            string SensorName = con.Query<string>(@"SELECT	
+            return con.Query<string>(@"SELECT	
 	                                            name 
                                             FROM 
 	                                            `page` 
@@ -152,8 +152,6 @@ namespace LORLALIN.HomeControl.Data
                                            {
                                                ID = input
                                            }).FirstOrDefault();
-
-            return SensorName;
         }
 
         /// <summary>
