@@ -1,6 +1,6 @@
 // Stand-in for the Nancy web framework (Nancy, Nancy.Conventions, Nancy.ModelBinding and
 // Nancy.Hosting.Self), which no reachable registry serves. It holds only the members that
-// HomeController and NancyBoostrapper use and does their work on HttpListener: route tables with
+// HomeController and NancyBootstrapper use and does their work on HttpListener: route tables with
 // {Param} segments (a literal segment beats a parameter), dynamic parameters that convert to int,
 // int? and string, Request.Query, Response.AsJson, Bind<T>() from a JSON body, static folders from
 // the bootstrapper's conventions, the bootstrapper and modules found by type, and View[...]

@@ -3,7 +3,7 @@ namespace LORLALIN.HomeControl.Infrastructure
     using Nancy;
     using Nancy.Conventions;
 
-    public class NancyBoostrapper : DefaultNancyBootstrapper
+    public class NancyBootstrapper : DefaultNancyBootstrapper
     {
         protected override void ConfigureConventions(NancyConventions conventions)
         {
